@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Mail;
+using System.Net.Sockets;
+using ItsATrap.Helpers.Email;
+using netDumbster.smtp;
+using Xunit;
+
+namespace ItsATrap.Tests
+{
+    public class SmtpTests
+    {
+        private static MailMessage SendTo(Action<Smtp> send)
+        {
+            using (SimpleSmtpServer server = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build())
+            {
+                send(new Smtp("127.0.0.1", "", "", server.Configuration.Port, false));
+                Assert.Equal(1, server.ReceivedEmailCount);
+                return MailMessageMimeParser.ParseMessage(server.ReceivedEmail[0].Data);
+            }
+        }
+
+        [Fact]
+        public void PlainTextGoesOnceToEveryRecipient()
+        {
+            MailMessage mail = SendTo(s => s.Send("dev@example.test;ops@example.test", "app@example.test", "Crash", "It broke"));
+            Assert.Equal(new[] { "dev@example.test", "ops@example.test" }, mail.To.Select(a => a.Address));
+            Assert.Equal("Crash", mail.Subject);
+            Assert.Equal("It broke", mail.Body.Trim());
+            Assert.False(mail.IsBodyHtml);
+        }
+
+        [Fact]
+        public void HtmlFlagSendsHtml()
+        {
+            Assert.True(SendTo(s => s.Send("dev@example.test", "app@example.test", "Crash", "<b>It broke</b>", true)).IsBodyHtml);
+        }
+
+        [Fact]
+        public void ErrorsReachTheCaller()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Assert.Throws<SmtpException>(() => new Smtp("127.0.0.1", "", "", port, false).Send("dev@example.test", "app@example.test", "Crash", "It broke"));
+            Assert.Throws<ArgumentException>(() => new Smtp("127.0.0.1", "", "", port, false).Send("", "app@example.test", "Crash", "It broke"));
+        }
+    }
+}
