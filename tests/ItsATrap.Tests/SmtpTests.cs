@@ -23,10 +23,23 @@ namespace ItsATrap.Tests
             }
         }
 
+        private static List<string> TwoFiles()
+        {
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(dir, "app.log"), "first");
+            File.WriteAllText(Path.Combine(dir, "trace.txt"), "second");
+            return new List<string> { Path.Combine(dir, "app.log"), Path.Combine(dir, "trace.txt") };
+        }
+
+        private static string[] Attached(MailMessage mail)
+        {
+            return mail.Attachments.Select(a => a.Name + ":" + new StreamReader(a.ContentStream).ReadToEnd()).ToArray();
+        }
+
         [Fact]
         public void PlainTextGoesOnceToEveryRecipient()
         {
-            MailMessage mail = SendTo(s => s.Send("dev@example.test;ops@example.test", "app@example.test", "Crash", "It broke"));
+            MailMessage mail = SendTo(s => s.Send("dev@example.test;ops@example.test;", "app@example.test", "Crash", "It broke"));
             Assert.Equal(new[] { "dev@example.test", "ops@example.test" }, mail.To.Select(a => a.Address));
             Assert.Equal("Crash", mail.Subject);
             Assert.Equal("It broke", mail.Body.Trim());
@@ -37,6 +50,22 @@ namespace ItsATrap.Tests
         public void HtmlFlagSendsHtml()
         {
             Assert.True(SendTo(s => s.Send("dev@example.test", "app@example.test", "Crash", "<b>It broke</b>", true)).IsBodyHtml);
+        }
+
+        [Fact]
+        public void AttachmentsGoWithTheirNamesAndContents()
+        {
+            MailMessage mail = SendTo(s => s.Send("dev@example.test", "app@example.test", "Crash", "It broke", TwoFiles()));
+            Assert.Equal(new[] { "app.log:first", "trace.txt:second" }, Attached(mail));
+            Assert.False(mail.IsBodyHtml);
+        }
+
+        [Fact]
+        public void AttachmentsWithHtmlFlagSendHtml()
+        {
+            MailMessage mail = SendTo(s => s.Send("dev@example.test", "app@example.test", "Crash", "<b>It broke</b>", TwoFiles().Take(1).ToList(), true));
+            Assert.Equal(new[] { "app.log:first" }, Attached(mail));
+            Assert.True(mail.IsBodyHtml);
         }
 
         [Fact]

@@ -34,11 +34,9 @@ namespace ItsATrap.Helpers.Email
                 SmtpClient server = new SmtpClient(Server, SmtpPort);
                 email.From = new MailAddress(from);
 
-                // Each piece after splitting goes to To.Add as is, so a trailing semicolon leaves
-                // an empty entry that To.Add rejects with an exception.
                 if (to.Contains(";"))
                 {
-                    foreach (string _to in to.Split(';'))
+                    foreach (string _to in to.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                         email.To.Add(_to);
                 }
                 else {
@@ -70,7 +68,7 @@ namespace ItsATrap.Helpers.Email
 
                 if (to.Contains(";"))
                 {
-                    foreach (string _to in to.Split(';'))
+                    foreach (string _to in to.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                         email.To.Add(_to);
                 }
                 else
@@ -99,13 +97,22 @@ namespace ItsATrap.Helpers.Email
 
                 if (to.Contains(";"))
                 {
-                    foreach (string _to in to.Split(';'))
+                    foreach (string _to in to.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                         email.To.Add(_to);
                 }
                 else
                 {
                     email.To.Add(to);
                 }
+
+                foreach (string path in attachments)
+                    email.Attachments.Add(new Attachment(path));
+
+                email.IsBodyHtml = false;
+                server.Port = SmtpPort;
+                server.Credentials = new NetworkCredential(SmtpUser, SmtpPass);
+                server.EnableSsl = UseSsl;
+                server.Send(email);
             }
         }
 
@@ -113,6 +120,29 @@ namespace ItsATrap.Helpers.Email
         {
             using (MailMessage email = new MailMessage()) 
             { 
+                SmtpClient server = new SmtpClient(Server, SmtpPort);
+                email.From = new MailAddress(from);
+                email.Subject = subject;
+                email.Body = body;
+
+                if (to.Contains(";"))
+                {
+                    foreach (string _to in to.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                        email.To.Add(_to);
+                }
+                else
+                {
+                    email.To.Add(to);
+                }
+
+                foreach (string path in attachments)
+                    email.Attachments.Add(new Attachment(path));
+
+                email.IsBodyHtml = html;
+                server.Port = SmtpPort;
+                server.Credentials = new NetworkCredential(SmtpUser, SmtpPass);
+                server.EnableSsl = UseSsl;
+                server.Send(email);
             }
         }
     }
