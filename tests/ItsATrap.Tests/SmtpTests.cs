@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Mail;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using ItsATrap.Helpers.Email;
 using netDumbster.smtp;
@@ -18,6 +19,7 @@ namespace ItsATrap.Tests
             using (SimpleSmtpServer server = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build())
             {
                 send(new Smtp("127.0.0.1", "", "", server.Configuration.Port, false));
+                Assert.DoesNotContain(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(), c => c.RemoteEndPoint.Port == server.Configuration.Port && c.State == TcpState.Established);
                 Assert.Equal(1, server.ReceivedEmailCount);
                 return MailMessageMimeParser.ParseMessage(server.ReceivedEmail[0].Data);
             }

@@ -30,8 +30,8 @@ namespace ItsATrap.Helpers.Email
         public void Send(string to, string from, string subject, string body)
         {
             using (MailMessage email = new MailMessage())
+            using (SmtpClient server = new SmtpClient(Server, SmtpPort))
             {
-                SmtpClient server = new SmtpClient(Server, SmtpPort);
                 email.From = new MailAddress(from);
 
                 if (to.Contains(";"))
@@ -62,8 +62,8 @@ namespace ItsATrap.Helpers.Email
         public void Send(string to, string from, string subject, string body, bool html)
         {
             using (MailMessage email = new MailMessage())
+            using (SmtpClient server = new SmtpClient(Server, SmtpPort))
             {
-                SmtpClient server = new SmtpClient(Server, SmtpPort);
                 email.From = new MailAddress(from);
 
                 if (to.Contains(";"))
@@ -89,8 +89,8 @@ namespace ItsATrap.Helpers.Email
         public void Send(string to, string from, string subject, string body, List<string> attachments)
         {
             using (MailMessage email = new MailMessage())
+            using (SmtpClient server = new SmtpClient(Server, SmtpPort))
             {
-                SmtpClient server = new SmtpClient(Server, SmtpPort);
                 email.From = new MailAddress(from);
                 email.Subject = subject;
                 email.Body = body;
@@ -119,8 +119,8 @@ namespace ItsATrap.Helpers.Email
         public void Send(string to, string from, string subject, string body, List<string> attachments, bool html)
         {
             using (MailMessage email = new MailMessage()) 
+            using (SmtpClient server = new SmtpClient(Server, SmtpPort))
             { 
-                SmtpClient server = new SmtpClient(Server, SmtpPort);
                 email.From = new MailAddress(from);
                 email.Subject = subject;
                 email.Body = body;
